@@ -1,0 +1,37 @@
+/*
+ * Builds the previews for the style picker. For each of nine fixed styles it takes the original
+ * clock's settings, sets Type to that style and wraps them in a new ClockViewModel, so every
+ * preview carries the clock's other settings.
+ */
+using System.Collections.Generic;
+using DalveVo.TileWorldClockHelper;
+
+namespace DalveVo.TileWorldClock.ViewModels
+{
+    public class StyledClocksViewModel {
+        public StyledClocksViewModel(ClockViewModel OriginalClock)
+        {
+            // The array order is the order in which the previews appear in the list.
+            var ClockTypes = new ClockType[] { 
+                ClockType.Basic, 
+                ClockType.Analog, 
+                ClockType.NewAnalog, 
+                ClockType.AnalogNoSeconds, 
+                ClockType.ArchitectHour, 
+                ClockType.ArchitectTwo, 
+                ClockType.Colour, 
+                ClockType.Digital,
+                ClockType.WideDigital
+            };
+            Clocks = new List<ClockViewModel>();
+            foreach (var TypeOfClock in ClockTypes)
+            {
+                var ClockSetting = OriginalClock.ClockSetting;
+                ClockSetting.Type = TypeOfClock;
+                var Clock = new ClockViewModel(ClockSetting);
+                Clocks.Add(Clock);
+            }
+        }
+        public List<ClockViewModel> Clocks { get; private set; }
+    }
+}
