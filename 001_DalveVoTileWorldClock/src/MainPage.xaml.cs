@@ -90,9 +90,9 @@ namespace DalveVo.TileWorldClock
             {
                 TimeZoneInfo tz = TimeZoneInfo.Local;
                 String s = tz.DisplayName;
-                // Drops the first seven characters of the local display name so it can be compared
+                // Drops the "(UTC+hh:mm) " prefix of the local display name so it can be compared
                 // with the trimmed database names below.
-                s = s.Substring(7, s.Length - 7);
+                s = s.Substring(12, s.Length - 12);
                 TimeZoneClass tp = null;
 
                 foreach (var i in tzDatabase.TimeZones)
@@ -109,8 +109,8 @@ namespace DalveVo.TileWorldClock
                 if (tp == null)
                     tp = new TimeZoneClass("(UTC+08:00) Beijing, Chongqing, Hong Kong, Urumqi");
 
-                ClockClass c = new ClockClass(ClockType.JustClock, 
-                    ClockBackgroundType.AnalogClockTransBlackLeatherRing, false,
+                ClockClass c = new ClockClass(ClockType.AnalogRound1, 
+                    ClockBackgroundType.Enabled, false,
                     "Local Time", tp.FriendlyName, null);
                 ClockViewModel cv = new ClockViewModel(c);
                 App.ViewModel.Clocks.Add(cv);
@@ -121,7 +121,7 @@ namespace DalveVo.TileWorldClock
         {
             TimeZoneInfo tz = TimeZoneInfo.Local;
             String s = tz.DisplayName;
-            s = s.Substring(7, s.Length - 7);
+            s = s.Substring(12, s.Length - 12);
             TimeZoneClass tp = null;
 
             foreach (var i in tzDatabase.TimeZones)
@@ -137,8 +137,8 @@ namespace DalveVo.TileWorldClock
 
             // A new clock starts as text over a picture, with a blank name and the local zone,
             // then opens its details page.
-            ClockClass c = new ClockClass(ClockType.JustText,
-                ClockBackgroundType.PictureBackground, false,
+            ClockClass c = new ClockClass(ClockType.NewClock,
+                ClockBackgroundType.Enabled, false,
                 " ", tp.FriendlyName, null);
             ClockViewModel cv = new ClockViewModel(c);
             App.ViewModel.Clocks.Add(cv);
@@ -148,7 +148,7 @@ namespace DalveVo.TileWorldClock
 
         private void ButtonSettings_Click(object sender, EventArgs e)
         {
-            NavigationService.Navigate(new Uri("/MainTileSettings.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri("/Settings.xaml", UriKind.Relative));
         }
 
         private void MenuAbout_Click(object sender, EventArgs e)

@@ -13,15 +13,15 @@ namespace DalveVo.TileWorldClock.ViewModels
         {
             // The array order is the order in which the previews appear in the list.
             var ClockTypes = new ClockType[] { 
-                ClockType.Basic, 
-                ClockType.Analog, 
-                ClockType.NewAnalog, 
-                ClockType.AnalogNoSeconds, 
-                ClockType.ArchitectHour, 
-                ClockType.ArchitectTwo, 
-                ClockType.Colour, 
-                ClockType.Digital,
-                ClockType.WideDigital
+                ClockType.AnalogRound1, 
+                ClockType.AnalogRound2, 
+                ClockType.AnalogRound3, 
+                ClockType.AnalogRound4, 
+                ClockType.AnalogRound5, 
+                ClockType.AnalogSquare1, 
+                ClockType.Digital1, 
+                ClockType.Digital2,
+                ClockType.DigitalWide
             };
             Clocks = new List<ClockViewModel>();
             foreach (var TypeOfClock in ClockTypes)
