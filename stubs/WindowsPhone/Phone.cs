@@ -22,7 +22,7 @@ namespace WindowsPhone
 {
     public static class Phone
     {
-        private static string StartScreenFile;
+        private static string StartScreenFile, SchedulerFile;
 
         public static PhoneApplicationFrame Frame { get; internal set; }
         public static PhoneApplicationPage Page { get { return Frame?.Content as PhoneApplicationPage; } }
@@ -48,7 +48,7 @@ namespace WindowsPhone
         }
 
         /// <summary>
-        /// Wipes the phone: an empty store in this folder and an empty Start screen.
+        /// Wipes the phone: an empty store in this folder, an empty Start screen, nothing scheduled.
         /// </summary>
         public static void Clear(string StoreFolder)
         {
@@ -59,7 +59,7 @@ namespace WindowsPhone
 
         /// <summary>
         /// Turns the phone on with the store in this folder, as a new process: no app running,
-        /// the Start screen as it was left, nothing scheduled yet.
+        /// the Start screen's tiles and the scheduled agents as they were left.
         /// </summary>
         public static void Open(string StoreFolder)
         {
@@ -72,10 +72,13 @@ namespace WindowsPhone
             IsolatedStorageSettings.Forget();
             Deployment.Current.Dispatcher.Clear();
             DispatcherTimer.Running.Clear();
-            ScheduledActionService.Actions.Clear();
             ScheduledActionService.TestLaunches.Clear();
             ScheduledActionService.AgentsEnabled = true;
             StartScreenFile = Path.Combine(StoreFolder, "StartScreen.xml");
+            SchedulerFile = Path.Combine(StoreFolder, "Scheduler.txt");
+            ScheduledActionService.Actions = File.Exists(SchedulerFile)
+                ? File.ReadAllLines(SchedulerFile).Select(Name => (ScheduledAction)new PeriodicTask(Name)).ToList()
+                : new List<ScheduledAction>();
             ShellTile.Tiles = new List<ShellTile> { new ShellTile(new Uri("/", UriKind.Relative), new StandardTileData { Title = (string)Manifest.Attribute("Title") }) };
             if (File.Exists(StartScreenFile))
                 using (var Stream = File.OpenRead(StartScreenFile))
@@ -136,7 +139,7 @@ namespace WindowsPhone
         }
 
         /// <summary>
-        /// Closes the app (Closing) and keeps the Start screen for the next start.
+        /// Closes the app (Closing) and keeps the tiles and scheduled agents for the next start.
         /// </summary>
         public static void Close()
         {
@@ -146,6 +149,7 @@ namespace WindowsPhone
             Closed = true;
             using (var Stream = File.Create(StartScreenFile))
                 new DataContractSerializer(typeof(List<ShellTile>)).WriteObject(Stream, ShellTile.Tiles);
+            File.WriteAllLines(SchedulerFile, ScheduledActionService.Actions.Select(A => A.Name));
         }
 
         /// <summary>
