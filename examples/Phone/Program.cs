@@ -35,9 +35,14 @@ public static class Program
             {
                 Do(Line.Trim());
             }
+            catch (ArgumentException Error)
+            {
+                Console.WriteLine("! " + Error.Message);
+            }
             catch (Exception Error)
             {
-                Console.WriteLine("! " + Error.GetBaseException().Message);
+                if (!Phone.Unhandled(Error))
+                    Console.WriteLine("! the app stopped: " + Error.GetBaseException().Message);
             }
             if (!Phone.Closed)
                 Print();
@@ -86,8 +91,11 @@ public static class Program
                 if (!Phone.RunAgent())
                     Console.WriteLine("(the agent is not scheduled)");
                 break;
+            case "agents":
+                Phone.BackgroundAgentsEnabled = Rest == "on";
+                break;
             default:
-                throw new ArgumentException("unknown action " + Words[0] + "; use tap, select, type, click, back, wait or agent");
+                throw new ArgumentException("unknown action " + Words[0] + "; use tap, select, type, click, back, wait, agent or agents");
         }
     }
 

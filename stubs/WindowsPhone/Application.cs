@@ -40,11 +40,9 @@ namespace System.Windows
             };
         }
 
-        internal bool RaiseUnhandledException(Exception Error)
+        internal void RaiseUnhandledException(ApplicationUnhandledExceptionEventArgs Args)
         {
-            var Args = new ApplicationUnhandledExceptionEventArgs(Error);
             UnhandledException?.Invoke(this, Args);
-            return Args.Handled;
         }
 
         /// <summary>

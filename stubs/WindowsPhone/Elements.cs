@@ -117,7 +117,6 @@ namespace System.Windows.Input
 {
     public class GestureEventArgs : RoutedEventArgs
     {
-        public bool Handled { get; set; }
     }
 }
 
@@ -280,6 +279,9 @@ namespace System.Windows.Controls
         public IList RemovedItems { get; private set; }
     }
 
+    /// <summary>
+    /// No layout is done, so there is nothing to update or scroll.
+    /// </summary>
     public class ListBox : Primitives.Selector
     {
         public void UpdateLayout()

@@ -7,7 +7,7 @@ using System.Xml;
 
 namespace System.IO.IsolatedStorage
 {
-    public class IsolatedStorageFile : IDisposable
+    public class IsolatedStorageFile
     {
         internal static string Root;
 
@@ -57,10 +57,6 @@ namespace System.IO.IsolatedStorage
             if (!FileExists(StorePath))
                 throw new IsolatedStorageException("Unable to delete file.");
             File.Delete(FullPath(StorePath));
-        }
-
-        public void Dispose()
-        {
         }
     }
 
@@ -116,7 +112,6 @@ namespace System.IO.IsolatedStorage
 
         public bool Contains(string Key) { return Values.ContainsKey(Key); }
         public void Add(string Key, object Value) { Values.Add(Key, Value); }
-        public bool Remove(string Key) { return Values.Remove(Key); }
 
         public object this[string Key]
         {

@@ -24,7 +24,6 @@ namespace System.Windows.Navigation
         public NavigationFailedEventArgs(Uri Uri, Exception Exception) { this.Uri = Uri; this.Exception = Exception; }
         public Uri Uri { get; private set; }
         public Exception Exception { get; private set; }
-        public bool Handled { get; set; }
     }
 
     public class NavigationContext
@@ -38,7 +37,6 @@ namespace System.Windows.Navigation
         private readonly Microsoft.Phone.Controls.PhoneApplicationFrame Frame;
 
         internal NavigationService(Microsoft.Phone.Controls.PhoneApplicationFrame Frame) { this.Frame = Frame; }
-        public bool CanGoBack { get { return Frame.CanGoBack; } }
         public bool Navigate(Uri Source) { return Frame.Navigate(Source); }
         public void GoBack() { Frame.GoBack(); }
     }
@@ -196,7 +194,7 @@ namespace Microsoft.Phone.Shell
     }
 
     public class LaunchingEventArgs : EventArgs { }
-    public class ActivatedEventArgs : EventArgs { public bool IsApplicationInstancePreserved { get; internal set; } }
+    public class ActivatedEventArgs : EventArgs { }
     public class DeactivatedEventArgs : EventArgs { }
     public class ClosingEventArgs : EventArgs { }
 
@@ -208,7 +206,7 @@ namespace Microsoft.Phone.Shell
         public event EventHandler<ClosingEventArgs> Closing;
 
         internal void RaiseLaunching() { Launching?.Invoke(this, new LaunchingEventArgs()); }
-        internal void RaiseActivated(bool Preserved) { Activated?.Invoke(this, new ActivatedEventArgs { IsApplicationInstancePreserved = Preserved }); }
+        internal void RaiseActivated() { Activated?.Invoke(this, new ActivatedEventArgs()); }
         internal void RaiseDeactivated() { Deactivated?.Invoke(this, new DeactivatedEventArgs()); }
         internal void RaiseClosing() { Closing?.Invoke(this, new ClosingEventArgs()); }
     }

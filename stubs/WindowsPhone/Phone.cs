@@ -125,17 +125,23 @@ namespace WindowsPhone
             get { return Application.Current.ApplicationLifetimeObjects.OfType<PhoneApplicationService>().ToList(); }
         }
 
-        public static void Activate(bool Preserved)
-        {
-            foreach (var Service in Services)
-                Service.RaiseActivated(Preserved);
-            Pump();
-        }
-
+        /// <summary>
+        /// Sends the app to the background (Deactivated).
+        /// </summary>
         public static void Deactivate()
         {
             foreach (var Service in Services)
                 Service.RaiseDeactivated();
+        }
+
+        /// <summary>
+        /// Brings the app back to the foreground (Activated).
+        /// </summary>
+        public static void Activate()
+        {
+            foreach (var Service in Services)
+                Service.RaiseActivated();
+            Pump();
         }
 
         /// <summary>
@@ -153,12 +159,24 @@ namespace WindowsPhone
         }
 
         /// <summary>
+        /// An exception that the app let through: UnhandledException, and unless a handler set
+        /// Handled the app is ended, without Closing.
+        /// </summary>
+        public static bool Unhandled(Exception Error)
+        {
+            var Args = new ApplicationUnhandledExceptionEventArgs(Error);
+            Application.Current.RaiseUnhandledException(Args);
+            Closed |= !Args.Handled;
+            return Args.Handled;
+        }
+
+        /// <summary>
         /// A tap on the element, bubbling up through its parents.
         /// </summary>
         public static void Tap(UIElement Element)
         {
             var Args = new GestureEventArgs();
-            for (var Current = Element; Current != null && !Args.Handled; Current = (Current as FrameworkElement)?.Parent)
+            for (var Current = Element; Current != null; Current = (Current as FrameworkElement)?.Parent)
                 Current.RaiseTap(Args);
             Pump();
         }

@@ -130,13 +130,13 @@ namespace Microsoft.Phone.Scheduler
 
     public abstract class ScheduledTaskAgent
     {
-        internal bool Completed;
-
         protected abstract void OnInvoke(ScheduledTask Task);
 
+        /// <summary>
+        /// The host's run ends when OnInvoke returns; it then runs what the agent queued.
+        /// </summary>
         protected void NotifyComplete()
         {
-            Completed = true;
         }
 
         internal void Invoke(ScheduledTask Task)

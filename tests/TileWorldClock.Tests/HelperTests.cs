@@ -52,7 +52,7 @@ namespace TileWorldClock.Tests
             Assert.Equal(136.5, Hands[1].Y2, 6);
             Assert.Equal(86.5, Hands[1].X1, 6);
             Assert.Equal(86.5 - 50.0 / 3, Hands[1].Y1, 6);
-            Assert.Single(Round.Children.OfType<Ellipse>().Where(E => E.Width == 153));
+            Assert.Single(Round.Children.OfType<Ellipse>(), E => E.Width == 153);
             Assert.Equal("3|6|9|12", Text(Round));
             Assert.Equal("I|II|III|IV|V|VI|VII|VIII|IX|X|XI|XII", Text(Face(ClockType.AnalogRound5)));
             Assert.Single(Face(ClockType.AnalogSquare1).Children.OfType<Rectangle>());

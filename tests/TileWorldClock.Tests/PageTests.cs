@@ -175,10 +175,13 @@ namespace TileWorldClock.Tests
         [Fact]
         public void ActivationLoadsTheClocksOnlyWhenNotLoaded()
         {
-            new App();
-            Phone.Activate(false);
+            Start();
+            Phone.Deactivate();
+            Phone.Activate();
             Assert.Equal(4, App.ViewModel.Clocks.Count);
-            Phone.Activate(true);
+            Phone.Open(Store);
+            new App();
+            Phone.Activate();
             Assert.Equal(4, App.ViewModel.Clocks.Count);
         }
     }

@@ -76,7 +76,7 @@ namespace TileWorldClock.Tests
         {
             var Beijing = Pin(2);
             Assert.Equal(358, BigGustave.Png.Open(File.ReadAllBytes(StoreFile(Image(Beijing, 0)))).Width);
-            Assert.Single(HackedShellTile.ActiveTiles.Where(T => T.NavigationUri == Tile(Beijing).NavigationUri));
+            Assert.Single(HackedShellTile.ActiveTiles, T => T.NavigationUri == Tile(Beijing).NavigationUri);
             Assert.EndsWith(Image(Beijing, 0), ((HackedWideIconTile)Tile(Beijing).Data).ImagePath);
             Click("refresh");
             Assert.EndsWith(Image(Beijing, 1), ((HackedWideIconTile)Tile(Beijing).Data).ImagePath);
@@ -146,7 +146,7 @@ namespace TileWorldClock.Tests
             Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
             Assert.Equal(3, ShellTile.ActiveTiles.Count());
             Assert.False(AgentScheduled);
-            Assert.Single(Output.ToString().Split('\n').Where(L => L.Contains("Background agents for this application have been disabled on the phone.")));
+            Assert.Single(Output.ToString().Split('\n'), L => L.Contains("Background agents for this application have been disabled on the phone."));
         }
     }
 }
