@@ -79,8 +79,9 @@ namespace WindowsPhone
             ScheduledActionService.Actions = File.Exists(SchedulerFile)
                 ? File.ReadAllLines(SchedulerFile).Select(Name => (ScheduledAction)new PeriodicTask(Name)).ToList()
                 : new List<ScheduledAction>();
-            ShellTile.Tiles = new List<ShellTile> { new ShellTile(new Uri("/", UriKind.Relative), new StandardTileData { Title = (string)Manifest.Attribute("Title") }) };
-            if (File.Exists(StartScreenFile))
+            if (!File.Exists(StartScreenFile))
+                ShellTile.Tiles = new List<ShellTile> { new ShellTile(new Uri("/", UriKind.Relative), new StandardTileData { Title = (string)Manifest.Attribute("Title") }) };
+            else
                 using (var Stream = File.OpenRead(StartScreenFile))
                     ShellTile.Tiles = (List<ShellTile>)new DataContractSerializer(typeof(List<ShellTile>)).ReadObject(Stream);
         }
@@ -109,15 +110,14 @@ namespace WindowsPhone
         /// <summary>
         /// Starts the app as the phone does: the App object, Launching, then the manifest's first page.
         /// </summary>
-        public static Application Start(Type AppType)
+        public static void Start(Type AppType)
         {
-            var App = (Application)Activator.CreateInstance(AppType);
+            Activator.CreateInstance(AppType);
             foreach (var Service in Services)
                 Service.RaiseLaunching();
             var Task = Manifest.Element("Tasks").Element("DefaultTask");
             Frame.Navigate(new Uri("/" + (string)Task.Attribute("NavigationPage"), UriKind.Relative));
             Pump();
-            return App;
         }
 
         private static IEnumerable<PhoneApplicationService> Services
@@ -217,12 +217,12 @@ namespace WindowsPhone
             var End = DateTime.Now + Time;
             do
             {
-                Pump();
                 foreach (var Launch in ScheduledActionService.TestLaunches.Where(L => L.Value <= DateTime.Now).ToList())
                 {
                     ScheduledActionService.TestLaunches.Remove(Launch.Key);
                     RunAgent();
                 }
+                Pump();
                 Thread.Sleep(TimeSpan.FromMilliseconds(Math.Max(0, Math.Min(100, (End - DateTime.Now).TotalMilliseconds))));
             }
             while (DateTime.Now < End);
