@@ -124,7 +124,6 @@ namespace TileWorldClock.Tests
             Phone.RunAgent();
             Assert.EndsWith(Image(Seattle, 1), ((StandardTileData)Tile(Seattle).Data).BackgroundImage.OriginalString);
 
-            App.ViewModel.Clocks.Remove(Seattle);
             Helper.SaveSettings(new ClockSettingListClass());
             Phone.Close();
             Phone.Open(Store);
