@@ -204,7 +204,7 @@ namespace System.Windows
             }
             if (Context == null)
                 return;
-            var Value = Path.Aggregate(Context, (Object, Name) => Object?.GetType().GetProperty(Name)?.GetValue(Object));
+            var Value = Follow(Context, Path);
             Updating = true;
             try
             {
@@ -229,8 +229,16 @@ namespace System.Windows
             var Context = Target.DataContext;
             if (!TwoWay || Updating || Context == null || Path.Length == 0)
                 return;
-            var Owner = Path.Take(Path.Length - 1).Aggregate(Context, (Object, Name) => Object?.GetType().GetProperty(Name)?.GetValue(Object));
+            var Owner = Follow(Context, Path.Take(Path.Length - 1));
             Owner?.GetType().GetProperty(Path.Last())?.SetValue(Owner, Value);
+        }
+
+        /// <summary>
+        /// Reads a property path from an object; null once a step has no value or no such property.
+        /// </summary>
+        private static object Follow(object Source, IEnumerable<string> Names)
+        {
+            return Names.Aggregate(Source, (Object, Name) => Object?.GetType().GetProperty(Name)?.GetValue(Object));
         }
 
         private void SourceChanged(object Sender, PropertyChangedEventArgs Args)

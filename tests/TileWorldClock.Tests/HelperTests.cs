@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -116,7 +115,7 @@ namespace TileWorldClock.Tests
             Assert.Equal(new TimeZoneClass(Tokyo.FriendlyName), Tokyo);
             Assert.NotEqual(new TimeZoneClass(Utc), Tokyo);
 
-            typeof(WindowsZoneClass).GetField("Offset", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Tokyo, TimeSpan.FromHours(8));
+            SetKeptOffset(Tokyo, TimeSpan.FromHours(8));
             Assert.True(Tokyo.NeedUpdate);
             Assert.InRange((Tokyo.QuickNow - DateTime.UtcNow.AddHours(8)).TotalSeconds, -1, 1);
             Tokyo.Update();

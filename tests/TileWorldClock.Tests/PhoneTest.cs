@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Controls;
 using Microsoft.Phone.Shell;
 using DalveVo.TileWorldClock;
+using DalveVo.TimeZoneHelper;
 using WindowsPhone;
 using Xunit;
 
@@ -61,6 +63,14 @@ namespace TileWorldClock.Tests
         protected static string ShownText(string Panel)
         {
             return ((TextBlock)Find<StackPanel>(Panel).Children[1]).Text;
+        }
+
+        /// <summary>
+        /// Makes the zone's kept offset stale, as after a change of daylight saving time.
+        /// </summary>
+        protected static void SetKeptOffset(WindowsZoneClass Zone, TimeSpan Offset)
+        {
+            typeof(WindowsZoneClass).GetField("Offset", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Zone, Offset);
         }
 
         protected static string StoreFile(string Name)

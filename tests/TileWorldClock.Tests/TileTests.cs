@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Phone.Scheduler;
 using Microsoft.Phone.Shell;
 using DalveVo.TileWorldClock;
@@ -114,7 +113,7 @@ namespace TileWorldClock.Tests
                 Phone.Wait(TimeSpan.FromSeconds(1));
             var Seattle = Pin(1);
             var Zone = (WindowsZoneClass)Helper.LoadSettings().FindClockByGuid(Seattle.ID).TimeZone;
-            typeof(WindowsZoneClass).GetField("Offset", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Zone, TimeSpan.FromHours(1));
+            SetKeptOffset(Zone, TimeSpan.FromHours(1));
             ScheduledActionService.TestLaunches.Clear();
 
             Assert.True(Phone.RunAgent());
