@@ -338,6 +338,7 @@ namespace DalveVo.TileWorldClockHelper
                     cs.Height = 173; cs.Width = 173; cs.ADType = ClockADType.New;
                     cs.BackgroundColor = (SolidColorBrush)Application.Current.Resources["TransparentBrush"];
                     cs.ForegroundColor = new SolidColorBrush(Colors.White);
+                    cs.FrameColor = (SolidColorBrush)Application.Current.Resources["TransparentBrush"];
                     cs.DigitalClockFont = (FontFamily)Application.Current.Resources["PhoneFontFamilyLight"];
                     cs.DigitalClockFontSize = (double)Application.Current.Resources["PhoneFontSizeExtraLarge"];
                     break;

@@ -64,7 +64,7 @@ namespace TileWorldClock.Tests
             Assert.Equal("15:30", Text(Face(ClockType.Digital1)));
             Assert.Equal("3:30 PM", Text(Face(ClockType.Digital2)));
             Assert.Equal("15:30", Text(Face(ClockType.DigitalWide)));
-            Assert.Equal("Select\nstyle", Text(Face(ClockType.NewClock)));
+            Assert.Equal("London|Select\nstyle", Text(Face(ClockType.NewClock, true)));
             Assert.Equal("London|15:30", Text(Face(ClockType.Digital1, true)));
         }
 
