@@ -61,8 +61,8 @@ namespace TileWorldClockAgent
             {
                 _LastUpdateMinute = currenttime;
                 var clocks = Helper.LoadSettings();
-                // Tile rendering and ShellTile access run on the UI dispatcher; NotifyComplete
-                // below is called without waiting for this delegate to finish.
+                // Tile rendering and ShellTile access run on the UI dispatcher; the delegate
+                // calls NotifyComplete when it has finished.
                 Deployment.Current.Dispatcher.BeginInvoke(delegate
                 {
                     var hasactive = false;
@@ -114,9 +114,13 @@ namespace TileWorldClockAgent
                     {
                         Helper.RemovePeriodicAgent(Helper.TileWorldClockAgentName);
                     }
+                    NotifyComplete();
                 });
             }
-            NotifyComplete();
+            else
+            {
+                NotifyComplete();
+            }
         }
     }
 }

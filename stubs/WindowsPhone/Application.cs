@@ -149,9 +149,9 @@ namespace System.Windows.Threading
                 Queue.Enqueue(Action);
         }
 
-        internal void Pump()
+        internal void Pump(Func<bool> Until = null)
         {
-            while (true)
+            while (Until == null || !Until())
             {
                 Action Next;
                 lock (Queue)

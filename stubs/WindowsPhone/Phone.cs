@@ -237,7 +237,11 @@ namespace WindowsPhone
             if (Task == null)
                 return false;
             var AgentType = Assembly.Load((string)Agent.Attribute("Source")).GetType((string)Agent.Attribute("Type"), true);
-            ((ScheduledTaskAgent)Activator.CreateInstance(AgentType)).Invoke(Task);
+            Deployment.Current.Dispatcher.Pump();
+            var Run = (ScheduledTaskAgent)Activator.CreateInstance(AgentType);
+            Run.Invoke(Task);
+            Deployment.Current.Dispatcher.Pump(() => Run.Completed);
+            Deployment.Current.Dispatcher.Clear();
             Pump();
             return true;
         }

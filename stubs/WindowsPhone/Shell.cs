@@ -132,11 +132,14 @@ namespace Microsoft.Phone.Scheduler
     {
         protected abstract void OnInvoke(ScheduledTask Task);
 
+        internal bool Completed;
+
         /// <summary>
-        /// The host's run ends when OnInvoke returns; it then runs what the agent queued.
+        /// Ends the agent's run: the host drops what the agent queued and has not yet run.
         /// </summary>
         protected void NotifyComplete()
         {
+            Completed = true;
         }
 
         internal void Invoke(ScheduledTask Task)
