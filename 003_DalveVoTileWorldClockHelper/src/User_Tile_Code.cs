@@ -412,6 +412,7 @@ namespace DalveVo.TileWorldClockHelper
 			finally
 			{
 				mutex.ReleaseMutex();
+				mutex.Dispose();
 			}
 		}
 
@@ -451,6 +452,7 @@ namespace DalveVo.TileWorldClockHelper
 			finally
 			{
 				mutex.ReleaseMutex();
+				mutex.Dispose();
 			}
 
 			return ClockList;
