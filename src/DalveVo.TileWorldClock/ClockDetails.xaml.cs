@@ -32,11 +32,11 @@ namespace DalveVo.TileWorldClock
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
-            String Number = "";
-            if (this.NavigationContext.QueryString.TryGetValue("selectedItem", out Number))
+            String SelectedItem = "";
+            if (this.NavigationContext.QueryString.TryGetValue("selectedItem", out SelectedItem))
             {
                 // new Guid throws FormatException when the query value is malformed.
-                Guid ID = new Guid(Number);
+                Guid ID = new Guid(SelectedItem);
                 var OtherView = this.DataContext as ClockViewModel;
                 // The existing DataContext is kept when it already holds this clock, so returning
                 // from an edit page reuses the same object instead of rebinding.

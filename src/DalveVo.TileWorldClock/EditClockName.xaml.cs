@@ -17,11 +17,11 @@ namespace DalveVo.TileWorldClock
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
-            String selectedIndex = "";
+            String selectedItem = "";
             // Without a selectedItem value the page has no DataContext and shows no clock.
-            if (NavigationContext.QueryString.TryGetValue("selectedItem", out selectedIndex))
+            if (NavigationContext.QueryString.TryGetValue("selectedItem", out selectedItem))
             {
-                Guid g = new Guid(selectedIndex);
+                Guid g = new Guid(selectedItem);
                 // Edits bind straight to the shared view model, so no save step is needed before
                 // going back.
                 this.DataContext = App.ViewModel.FindbyGUID(g);

@@ -23,11 +23,11 @@ namespace DalveVo.TileWorldClock
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
-            string Number = "";
-            if (this.NavigationContext.QueryString.TryGetValue("selectedItem", out Number))
+            string SelectedItem = "";
+            if (this.NavigationContext.QueryString.TryGetValue("selectedItem", out SelectedItem))
             {
                 // new Guid throws FormatException when the query value is not a Guid string.
-                Guid ID = new Guid(Number);
+                Guid ID = new Guid(SelectedItem);
                 var SelectedClock = App.ViewModel.FindbyGUID(ID);
                 this.DataContext = SelectedClock;
                 var StyledClocks = new StyledClocksViewModel(SelectedClock);

@@ -19,11 +19,11 @@ namespace DalveVo.TileWorldClock
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
-            String selectedIndex = "";
-            if (NavigationContext.QueryString.TryGetValue("selectedItem", out selectedIndex))
+            String selectedItem = "";
+            if (NavigationContext.QueryString.TryGetValue("selectedItem", out selectedItem))
             {
                 // Throws if the query value is not a valid Guid.
-                Guid g = new Guid(selectedIndex);
+                Guid g = new Guid(selectedItem);
                 var c = App.ViewModel.FindbyGUID(g);
                 DataContext = c;
 

@@ -622,8 +622,8 @@ namespace DalveVo.TileWorldClockHelper
             int HourHandLength = CanvasSettings.HourHandLength;
 
             SolidColorBrush HandColor = CanvasSettings.ForegroundColor;
-            int MinuteHandThickness = 7;
-            int HourHandThickness = 4;
+            int HourHandThickness = 7;
+            int MinuteHandThickness = 4;
 
 
             int hour = time.Hour;
@@ -636,10 +636,10 @@ namespace DalveVo.TileWorldClockHelper
             // 6° per minute. Seconds are ignored, so the minute hand moves in whole-minute steps.
             double AngleM = minute * (360 / 60) * (Math.PI / 180);
 
-            Line hourHand = CreateClockHandLine(new Point(CenterX, CenterY), MinuteHandThickness, HourHandLength, HandColor, AngleH);
+            Line hourHand = CreateClockHandLine(new Point(CenterX, CenterY), HourHandThickness, HourHandLength, HandColor, AngleH);
             canvas.Children.Add(hourHand);
 
-            Line minuteHand = CreateClockHandLine(new Point(CenterX, CenterY), HourHandThickness, MinuteHandLength, HandColor, AngleM);
+            Line minuteHand = CreateClockHandLine(new Point(CenterX, CenterY), MinuteHandThickness, MinuteHandLength, HandColor, AngleM);
             canvas.Children.Add(minuteHand);
         }
 

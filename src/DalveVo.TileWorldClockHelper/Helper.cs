@@ -43,14 +43,14 @@ namespace DalveVo.TileWorldClockHelper
 		public static bool DisplayAgentDisabledMessage = true;
 		public static int ImageID = 0;
 		public static string TileWorldClockAgentName = "TileWorldClockAgent";
-		public static string TileWorkClockSettingName = "TileWorldClockSettings";
+		public static string TileWorldClockSettingName = "TileWorldClockSettings";
 
 		public static string GetTileClockUrl(ClockClass Clock)
 		{
-			return GetTileClockName(Clock.ID);
+			return GetTileClockUrl(Clock.ID);
 		}
 
-		public static string GetTileClockName(Guid ID)
+		public static string GetTileClockUrl(Guid ID)
 		{
 			return TileUrlPrefix + ID.ToString();
 		}
@@ -70,12 +70,12 @@ namespace DalveVo.TileWorldClockHelper
 		{
 			// Substring match on the navigation URI, so the first tile whose URI contains this
 			// clock's prefix and ID wins.
-			return ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains(GetTileClockName(ID)));
+			return ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains(GetTileClockUrl(ID)));
 		}
 
 		public static HackedShellTile FindHackedTileClockByID(Guid ID)
 		{
-			return HackedShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains(GetTileClockName(ID)));
+			return HackedShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains(GetTileClockUrl(ID)));
 		}
 
 		public static void CreateTile(ClockClass Clock)
@@ -393,19 +393,19 @@ namespace DalveVo.TileWorldClockHelper
 		{
 			// Named mutex shared with the background agent process so both never read or write the
 			// settings at once.
-			var mutex = new Mutex(false, TileWorkClockSettingName);
+			var mutex = new Mutex(false, TileWorldClockSettingName);
 			mutex.WaitOne();
 			try
 			{
 				var settings = IsolatedStorageSettings.ApplicationSettings;
 
-				if (settings.Contains(TileWorkClockSettingName))
+				if (settings.Contains(TileWorldClockSettingName))
 				{
-					settings[TileWorkClockSettingName] = ClockSettingList;
+					settings[TileWorldClockSettingName] = ClockSettingList;
 				}
 				else
 				{
-					settings.Add(TileWorkClockSettingName, ClockSettingList);
+					settings.Add(TileWorldClockSettingName, ClockSettingList);
 				}
 				settings.Save();
 			}
@@ -419,16 +419,16 @@ namespace DalveVo.TileWorldClockHelper
 		public static ClockListClass LoadSettings()
 		{
 			ClockListClass ClockList = null;
-			var mutex = new Mutex(false, TileWorkClockSettingName);
+			var mutex = new Mutex(false, TileWorldClockSettingName);
 			mutex.WaitOne();
 			try
 			{
 				var settings = IsolatedStorageSettings.ApplicationSettings;
 
-				if (settings.Contains(TileWorkClockSettingName))
+				if (settings.Contains(TileWorldClockSettingName))
 				{
 					// Each load builds new ClockClass objects from the stored settings.
-					var ClockSettingList = (ClockSettingListClass)settings[TileWorkClockSettingName];
+					var ClockSettingList = (ClockSettingListClass)settings[TileWorldClockSettingName];
 					ClockList = new ClockListClass(ClockSettingList);
 				}
 				else
@@ -445,7 +445,7 @@ namespace DalveVo.TileWorldClockHelper
 					// Added out of construction order, so the wide clock is third in the list.
 					ClockList.Clocks.Add(NewClock4);
 					ClockList.Clocks.Add(NewClock3);
-					settings.Add(TileWorkClockSettingName, ClockList.ClockSettingList);
+					settings.Add(TileWorldClockSettingName, ClockList.ClockSettingList);
 					settings.Save();
 				}
 			}

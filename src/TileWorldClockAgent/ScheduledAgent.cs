@@ -54,12 +54,12 @@ namespace TileWorldClockAgent
             Helper.AccurateLaunchForTest(Helper.TileWorldClockAgentName);
             // Ticks are 100 ns, so 600,000,000 ticks make one minute; this is a whole-minute count
             // since year 1, e.g. 1,200,000,000 ticks gives minute 2.
-            var currenttime = DateTime.Now.Ticks / 600000000L;
+            var currentminute = DateTime.Now.Ticks / 600000000L;
             // Invocations inside the same minute skip all tile work, so tiles are redrawn at most
             // once per minute while the static counter lives.
-            if (currenttime > _LastUpdateMinute)
+            if (currentminute > _LastUpdateMinute)
             {
-                _LastUpdateMinute = currenttime;
+                _LastUpdateMinute = currentminute;
                 var clocks = Helper.LoadSettings();
                 // Tile rendering and ShellTile access run on the UI dispatcher; the delegate
                 // calls NotifyComplete when it has finished.

@@ -146,7 +146,7 @@ namespace TileWorldClock.Tests
             var First = Helper.LoadSettings();
             Assert.Equal(new[] { "上海", "Seattle", "Beijing", "London" }, First.Clocks.Select(C => C.Name));
             Assert.Equal(new[] { ClockType.AnalogRound2, ClockType.Digital1, ClockType.DigitalWide, ClockType.AnalogRound4 }, First.Clocks.Select(C => C.Type));
-            Assert.True(IsolatedStorageSettings.ApplicationSettings.Contains(Helper.TileWorkClockSettingName));
+            Assert.True(IsolatedStorageSettings.ApplicationSettings.Contains(Helper.TileWorldClockSettingName));
             First.Clocks[0].Name = "Shanghai";
             Helper.SaveSettings(First);
 
