@@ -563,8 +563,8 @@ namespace DalveVo.TileWorldClockHelper
                 canvas.Children.Add(strokeShape);
                 // Non-line marks are centred on the circle at radius / 1.2, using half the
                 // element's actual size as the offset.
-                Canvas.SetTop(strokeShape, CenterX - (ClockRadius / 1.2) * Math.Cos(Minute * 6 * (Math.PI / 180)) - strokeShape.ActualHeight / 2);
-                Canvas.SetLeft(strokeShape, CenterY + (ClockRadius / 1.2) * Math.Sin(Minute * 6 * (Math.PI / 180)) - strokeShape.ActualWidth / 2);
+                Canvas.SetTop(strokeShape, CenterY - (ClockRadius / 1.2) * Math.Cos(Minute * 6 * (Math.PI / 180)) - strokeShape.ActualHeight / 2);
+                Canvas.SetLeft(strokeShape, CenterX + (ClockRadius / 1.2) * Math.Sin(Minute * 6 * (Math.PI / 180)) - strokeShape.ActualWidth / 2);
             }
         }
 
