@@ -40,10 +40,8 @@ namespace DalveVo.TileWorldClock
             _Timer = new DispatcherTimer();
             _Timer.Tick += (s, args) =>
             {
-                DateTime dt = DateTime.Now;
-                // 600,000,000 ticks of 100 ns is one minute, so n counts whole minutes since year
-                // 1.
-                Int64 n = dt.Ticks / (Int64)600000000;
+                // n counts whole minutes since year 1.
+                Int64 n = DateTime.Now.Ticks / TimeSpan.TicksPerMinute;
                 // Ticks arrive every second but clocks redraw only when the minute number grows.
                 if (n > _LastMinute)
                 {
@@ -88,8 +86,7 @@ namespace DalveVo.TileWorldClock
             // An empty list gets one local-time analog clock so the page never starts blank.
             if (App.ViewModel.Clocks.Count == 0)
             {
-                TimeZoneInfo tz = TimeZoneInfo.Local;
-                String s = tz.DisplayName;
+                String s = TimeZoneInfo.Local.DisplayName;
                 // Drops the "(UTC+hh:mm) " prefix of the local display name so it can be compared
                 // with the trimmed database names below.
                 s = s.Substring(12, s.Length - 12);
@@ -119,8 +116,7 @@ namespace DalveVo.TileWorldClock
 
         private void ButtonAdd_Click(object sender, EventArgs e)
         {
-            TimeZoneInfo tz = TimeZoneInfo.Local;
-            String s = tz.DisplayName;
+            String s = TimeZoneInfo.Local.DisplayName;
             s = s.Substring(12, s.Length - 12);
             TimeZoneClass tp = null;
 

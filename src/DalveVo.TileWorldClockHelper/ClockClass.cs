@@ -412,7 +412,7 @@ namespace DalveVo.TileWorldClockHelper
 
             TextBlock tb = new TextBlock();
             tb.Text = Name;
-            tb.Foreground = (Brush)CanvasSettings.ForegroundColor;
+            tb.Foreground = CanvasSettings.ForegroundColor;
             tb.FontSize = (double)Application.Current.Resources["PhoneFontSizeNormal"];
             tb.FontFamily = (FontFamily)Application.Current.Resources["PhoneFontFamilyNormal"];
             if (CanvasSettings.ADType == ClockADType.Digital)
@@ -479,7 +479,7 @@ namespace DalveVo.TileWorldClockHelper
         /// </summary>
         private void CreateMinuteTick(int Minute, ClockCanvasSettings CanvasSettings, ref Canvas canvas)
         {
-            bool Minute15 = (Minute % 15 == 0) ? true : false;
+            bool Minute15 = Minute % 15 == 0;
             double CenterX = CanvasSettings.CenterX;
             double CenterY = CanvasSettings.CenterY;
             double ClockRadius = CanvasSettings.clockRadius;
@@ -541,7 +541,6 @@ namespace DalveVo.TileWorldClockHelper
                     line.Stroke = FontColor;
                     // Thickness scales with the radius: floor(76.5 / 15) gives 5.
                     line.StrokeThickness = Math.Floor(ClockRadius / 15);
-                    line.Stroke = FontColor;
                     strokeShape = line;
                     break;
 
@@ -593,7 +592,7 @@ namespace DalveVo.TileWorldClockHelper
             tb.Text = "Select\nstyle";
             tb.FontSize = CanvasSettings.DigitalClockFontSize;
             tb.FontFamily = CanvasSettings.DigitalClockFont;
-            tb.Foreground = (Brush)CanvasSettings.ForegroundColor;
+            tb.Foreground = CanvasSettings.ForegroundColor;
             tb.MaxWidth = canvas.Width - 12;
             canvas.Children.Add(tb);
             Canvas.SetTop(tb, canvas.Height - tb.ActualHeight);
@@ -606,7 +605,7 @@ namespace DalveVo.TileWorldClockHelper
             tb.Text = Time.ToString(CanvasSettings.DigitalClockFormat);
             tb.FontSize = CanvasSettings.DigitalClockFontSize;
             tb.FontFamily = CanvasSettings.DigitalClockFont;
-            tb.Foreground = (Brush)CanvasSettings.ForegroundColor;
+            tb.Foreground = CanvasSettings.ForegroundColor;
 
             Canvas.SetTop(tb, CanvasSettings.CenterY - tb.ActualHeight / 2);
             Canvas.SetLeft(tb, CanvasSettings.CenterX - tb.ActualWidth / 2);

@@ -227,15 +227,13 @@ namespace DalveVo.TileWorldClockHelper
 
 		private static StandardTileData CreateTileData(ClockClass Clock)
 		{
-			StandardTileData result;
-			StandardTileData Data = new StandardTileData
+			StandardTileData result = new StandardTileData
 			{
 				BackgroundImage = new Uri("isostore:" + GetTileImageUrl(Clock)),
 				Title = "",
 				Count = 0,
 			};
 
-			result = Data;
 			if (Clock.BackgroundEnabled == ClockBackgroundType.Enabled)
 			{
 				// The back of the tile shows the clock zone's time and date only when the
@@ -315,12 +313,10 @@ namespace DalveVo.TileWorldClockHelper
 
 		public static void AccurateLaunchForTest(String AgentName)
 		{
-			var Now = DateTime.Now;
-			int NowSecond = Now.Second;
-			var Time = DateTime.Now;
+			int NowSecond = DateTime.Now.Second;
 			// Delays the test launch to the next minute boundary, e.g. at second 45 the delay is
 			// 15 seconds.
-			ScheduledActionService.LaunchForTest(AgentName, TimeSpan.FromSeconds((double)(60 - NowSecond)));
+			ScheduledActionService.LaunchForTest(AgentName, TimeSpan.FromSeconds(60 - NowSecond));
 		}
 
 
@@ -333,10 +329,10 @@ namespace DalveVo.TileWorldClockHelper
 			foreach (var tile in ShellTile.ActiveTiles)
 			{
 				string sUri = tile.NavigationUri.ToString();
-				// 18 is the length of TileUrlPrefix; the rest of the URI is parsed as the Guid.
-				if (sUri.Length > 18)
+				// The rest of the URI after TileUrlPrefix is parsed as the Guid.
+				if (sUri.Length > TileUrlPrefix.Length)
 				{
-					var sid = tile.NavigationUri.ToString().Substring(18);
+					var sid = sUri.Substring(TileUrlPrefix.Length);
 					try
 					{
 						Guid id = new Guid(sid);
@@ -498,9 +494,7 @@ namespace DalveVo.TileWorldClockHelper
 
 				foreach (var Clock in Clocks)
 				{
-					ClockSettingClass Item;
-					Item = Clock.ClockSetting;
-					ClockSettingList.ClockSettings.Add(Item);
+					ClockSettingList.ClockSettings.Add(Clock.ClockSetting);
 				}
 
 				return ClockSettingList;

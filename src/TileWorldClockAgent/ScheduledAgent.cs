@@ -52,9 +52,8 @@ namespace TileWorldClockAgent
         protected override void OnInvoke(ScheduledTask task)
         {
             Helper.AccurateLaunchForTest(Helper.TileWorldClockAgentName);
-            // Ticks are 100 ns, so 600,000,000 ticks make one minute; this is a whole-minute count
-            // since year 1, e.g. 1,200,000,000 ticks gives minute 2.
-            var currentminute = DateTime.Now.Ticks / 600000000L;
+            // A whole-minute count since year 1.
+            var currentminute = DateTime.Now.Ticks / TimeSpan.TicksPerMinute;
             // Invocations inside the same minute skip all tile work, so tiles are redrawn at most
             // once per minute while the static counter lives.
             if (currentminute > _LastUpdateMinute)
@@ -72,11 +71,11 @@ namespace TileWorldClockAgent
                         // Memory is collected before each tile render.
                         GC.Collect();
                         var navigate_uri = tile.NavigationUri.ToString();
-                        // Only URIs longer than 18 characters carry a clock id; everything after
-                        // the first 18 characters is parsed as a Guid, and a malformed id throws.
-                        if(navigate_uri.Length > 18)
+                        // Only URIs longer than TileUrlPrefix carry a clock id; everything after
+                        // it is parsed as a Guid, and a malformed id throws.
+                        if(navigate_uri.Length > Helper.TileUrlPrefix.Length)
                         {
-                            var guid_str = tile.NavigationUri.ToString().Substring(18);
+                            var guid_str = navigate_uri.Substring(Helper.TileUrlPrefix.Length);
                             var guid = new Guid(guid_str);
                             var clock = clocks.FindClockByGuid(guid);
                             if(clock != null)

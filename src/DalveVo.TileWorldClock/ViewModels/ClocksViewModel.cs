@@ -64,8 +64,7 @@ namespace DalveVo.TileWorldClock.ViewModels
                 // A new list is built on every read from each clock's ClockSetting.
                 var ClockSettingList = new ClockSettingListClass();
                 foreach (var Clock in Clocks) {
-                    var ClockSettings = Clock.ClockSetting;
-                    ClockSettingList.ClockSettings.Add(ClockSettings);
+                    ClockSettingList.ClockSettings.Add(Clock.ClockSetting);
                 }
                 return ClockSettingList;
             }
