@@ -37,15 +37,15 @@ namespace DalveVo.TileWorldClock
             {
                 // new Guid throws FormatException when the query value is malformed.
                 Guid ID = new Guid(SelectedItem);
-                var OtherView = this.DataContext as ClockViewModel;
+                var Clock = this.DataContext as ClockViewModel;
                 // The existing DataContext is kept when it already holds this clock, so returning
                 // from an edit page reuses the same object instead of rebinding.
-                if (OtherView == null || OtherView.ID != ID)
+                if (Clock == null || Clock.ID != ID)
                 {
-                    OtherView = App.ViewModel.FindbyGUID(ID);
-                    this.DataContext = OtherView;
+                    Clock = App.ViewModel.FindbyGUID(ID);
+                    this.DataContext = Clock;
                 }
-                var Tile = Helper.FindTileClockByID(OtherView.ID);
+                var Tile = Helper.FindTileClockByID(Clock.ID);
                 // Buttons[0] is pin and Buttons[1] is refresh, by their order in the page's
                 // ApplicationBar. A pinned clock can be refreshed but not pinned again, an
                 // unpinned one the reverse, and delete stays enabled in both cases.
@@ -78,30 +78,30 @@ namespace DalveVo.TileWorldClock
 
         private void spClockStyle_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            var OtherView = this.DataContext as ClockViewModel;
-            if (OtherView != null)
+            var Clock = this.DataContext as ClockViewModel;
+            if (Clock != null)
             {
                 // The target page turns selectedItem back into a Guid, so the Guid's string form
                 // is what goes into the URI.
-                this.NavigationService.Navigate(new Uri("/EditClockStyle.xaml?selectedItem=" + OtherView.ID, UriKind.Relative));
+                this.NavigationService.Navigate(new Uri("/EditClockStyle.xaml?selectedItem=" + Clock.ID, UriKind.Relative));
             }
         }
 
         private void spClockName_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            var OtherView = this.DataContext as ClockViewModel;
-            if (OtherView != null)
+            var Clock = this.DataContext as ClockViewModel;
+            if (Clock != null)
             {
-                this.NavigationService.Navigate(new Uri("/EditClockName.xaml?selectedItem=" + OtherView.ID, UriKind.Relative));
+                this.NavigationService.Navigate(new Uri("/EditClockName.xaml?selectedItem=" + Clock.ID, UriKind.Relative));
             }
         }
 
         private void spTimeZone_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            var OtherView = this.DataContext as ClockViewModel;
-            if (OtherView != null)
+            var Clock = this.DataContext as ClockViewModel;
+            if (Clock != null)
             {
-                this.NavigationService.Navigate(new Uri("/EditTimeZone.xaml?selectedItem=" + OtherView.ID, UriKind.Relative));
+                this.NavigationService.Navigate(new Uri("/EditTimeZone.xaml?selectedItem=" + Clock.ID, UriKind.Relative));
             }
         }
 
